@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts the example's scenes on a fresh engine, with an Assets folder of the test's own.</summary>
+static class Host
+{
+    public static string Repo
+    {
+        get
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(dir.FullName, "src"))) dir = dir.Parent;
+            return dir.FullName;
+        }
+    }
+
+    /// <summary>A fresh engine whose Assets folder is a copy of the repo's iniData in a new folder.</summary>
+    public static string Fresh(bool participant = false)
+    {
+        Engine.Clear();
+        Engine.PrintLog = false;
+        Application.dataPath = Path.Combine(Path.GetTempPath(), "herding-" + Guid.NewGuid().ToString("N"), "Assets");
+        Directory.CreateDirectory(Path.Combine(Application.dataPath, "iniData"));
+        foreach (string file in Directory.GetFiles(Path.Combine(Repo, "Assets", "iniData")))
+            File.Copy(file, Path.Combine(Application.dataPath, "iniData", Path.GetFileName(file)));
+        Scenes.Register(participant);
+        return Application.dataPath;
+    }
+
+    public static void Start(string scene, bool participant = false)
+    {
+        Fresh(participant);
+        Engine.LoadScene(scene);
+    }
+
+    public static void Run(params string[] commands)
+    {
+        foreach (string command in commands) Assert.True(Commands.Run(command));
+    }
+
+    public static string Text(string name) => Commands.Show().FirstOrDefault(l => l.StartsWith(name + ": "))?.Substring(name.Length + 2);
+
+    public static bool Logged(string text) => Engine.Log.Any(l => l.Contains(text));
+}

@@ -10,6 +10,7 @@ public static partial class Scenes
     public static void Register(bool participant = false)
     {
         Engine.RegisterScene("ThankYou_Scene", ThankYou);
+        Engine.RegisterScene("Simulation", Simulation);
     }
 
     static GameObject Make(string name, Transform parent = null, bool active = true)

@@ -61,7 +61,11 @@ public static class Commands
                 break;
             case "type": Find<TMP_InputField>(w[1]).text = string.Join(" ", w.Skip(2)); break;
             case "select": Find<Dropdown>(w[1]).value = int.Parse(w[2]); break;
-            case "toggle": Find<Toggle>(w[1]).isOn = w[2] == "on"; break;
+            case "toggle":
+                Toggle toggle = Find<Toggle>(w[1]);
+                if (!toggle.interactable) throw new InvalidOperationException(w[1] + " is not interactable");
+                toggle.isOn = w[2] == "on";
+                break;
             case "slide": Find<Slider>(w[1]).value = float.Parse(w[2]); break;
             case "key":
                 Input.Hold(Enum.Parse<KeyCode>(w[1]));

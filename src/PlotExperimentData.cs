@@ -50,6 +50,7 @@ public class PlotExperimentData : MonoBehaviour
         // list the file contents of a specific folder/directory without subfolders
         var info = new DirectoryInfo(path);
         var fileInfo = info.GetFiles("*.csv");
+        System.Array.Sort(fileInfo, (a, b) => string.CompareOrdinal(a.Name, b.Name));
         filePaths.Clear();
         foreach (var file in fileInfo)
         {

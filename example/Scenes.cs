@@ -9,6 +9,9 @@ public static partial class Scenes
     /// <summary>Registers every scene; the participant build has MenuController.ExperimenterVersion off.</summary>
     public static void Register(bool participant = false)
     {
+        participantBuild = participant;
+        Engine.RegisterScene("Menu", Menu);
+        Engine.RegisterScene("FirstPerson_Herding", FirstPersonHerding);
         Engine.RegisterScene("ThankYou_Scene", ThankYou);
         Engine.RegisterScene("Simulation", Simulation);
     }

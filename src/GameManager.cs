@@ -402,7 +402,7 @@ public class GameManager : MonoBehaviourPunCallbacks
         // Activate herder agents
         for (int numHerder = 0; numHerder < herderAgents.Length; numHerder++)
         {
-            herderAgents[numHerder].gameObject.GetComponent<Herder_DMPController>().active = true;
+            herderAgents[numHerder].gameObject.GetComponent<Herder_DMPController>().ActivateHerderAgent();
         }
     }
 

@@ -38,6 +38,14 @@ static class Host
         Engine.LoadScene(scene);
     }
 
+    /// <summary>The Menu: after the commands given, logs in with that name and room by that button.</summary>
+    public static void Login(string name, string room, string button, bool participant = false, params string[] before)
+    {
+        Start("Menu", participant);
+        Run(before);
+        Run("wait 0.1", "type NameInput " + name, "type RoomInput " + room, "click " + button, "wait 0.1");
+    }
+
     public static void Run(params string[] commands)
     {
         foreach (string command in commands) Assert.True(Commands.Run(command));

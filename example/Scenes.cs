@@ -13,6 +13,7 @@ public static partial class Scenes
         Engine.RegisterScene("Menu", Menu);
         Engine.RegisterScene("FirstPerson_Herding", FirstPersonHerding);
         Engine.RegisterScene("ThankYou_Scene", ThankYou);
+        Engine.RegisterScene("RLTS", RLTS);
         Engine.RegisterScene("Simulation", Simulation);
     }
 

@@ -92,6 +92,10 @@ public class Herder_DMPController : MonoBehaviour
         {
             currentTarget = targetSelector.currentTarget;
         }
+        else
+        {
+            currentTarget = rlTargetSelector.GetSelectedTarget();
+        }
         IntegrateModel();
     }
 

@@ -147,6 +147,8 @@ public class RLTS_SimulationManager : MonoBehaviour
         {
             SetupHerderAgents(herderAgents.Length);
         }
+        trialIdentifier++;
+        InitializeDataFile();
         if (drawHerderPaths == true)
         {
             linePosCount = 0;
@@ -165,6 +167,7 @@ public class RLTS_SimulationManager : MonoBehaviour
     {
         // start trial   
         trialOn = true;
+        recordData = true;
         if (numberTargetAgents > 0)
         {
             ActivateTargets();

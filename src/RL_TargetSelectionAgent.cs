@@ -134,6 +134,20 @@ public class RL_TargetSelectionAgent : Agent
         targetNumber = actionBuffers.DiscreteActions[0];
     }
 
+    // the target of the last action, as the Heuristic defines the actions
+    public Transform GetSelectedTarget()
+    {
+        if (targetNumber == 1)
+        {
+            return containmentArea;
+        }
+        if (targetNumber >= 3 && targetNumber - 3 < targets.Length)
+        {
+            return targets[targetNumber - 3].transform;
+        }
+        return null;
+    }
+
     private int GetTarget()
     {
         return Random.Range(0, (targets.Length + 1));

@@ -14,6 +14,7 @@ public static partial class Scenes
         Engine.RegisterScene("FirstPerson_Herding", FirstPersonHerding);
         Engine.RegisterScene("ThankYou_Scene", ThankYou);
         Engine.RegisterScene("RLTS", RLTS);
+        Engine.RegisterScene("SimulatorClient", SimulatorClient);
         Engine.RegisterScene("Simulation", Simulation);
     }
 

@@ -186,6 +186,7 @@ namespace Photon.Pun
             Engine.Cleared += () =>
             {
                 LocalPlayer = new Player();
+                PhotonServerSettings = new ServerSettings();
                 IsConnected = false;
                 pending.Clear();
                 RoomServer.rooms.Clear();

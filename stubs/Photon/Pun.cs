@@ -25,7 +25,6 @@ namespace Photon.Realtime
         public int ActorNumber = -1;
         internal Room room;
         public bool IsMasterClient => room != null && room.masterClientId == ActorNumber;
-        public override string ToString() => "#" + ActorNumber + " '" + NickName + "'";
     }
 
     public class Room
@@ -61,7 +60,7 @@ namespace Photon.Realtime
 
     public class AppSettings
     {
-        public string AppIdRealtime, AppIdChat, AppVersion, FixedRegion, Server, ProxyServer;
+        public string AppIdChat, AppVersion, FixedRegion, Server, ProxyServer;
         public int Port;
         public bool UseNameServer = true, EnableProtocolFallback = true;
         public ConnectionProtocol Protocol;

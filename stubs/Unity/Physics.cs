@@ -23,9 +23,8 @@ namespace UnityEngine
     public abstract class Collider : Component
     {
         public bool isTrigger;
-        public Vector3 center;
 
-        internal Vector3 WorldCenter => transform.position + transform.rotation * Vector3.Scale(transform.lossyScale, center);
+        internal Vector3 WorldCenter => transform.position;
         internal abstract Vector3 Closest(Vector3 point);
         internal abstract bool Contains(Vector3 point);
         internal abstract float Radius { get; }
@@ -74,7 +73,6 @@ namespace UnityEngine
     public struct ContactPoint
     {
         public Vector3 normal;
-        public Vector3 point;
     }
 
     public class Collision
@@ -166,7 +164,7 @@ namespace UnityEngine
             body.transform.position += normal * least;
             float into = Vector3.Dot(body.velocity, normal);
             if (into < 0) body.velocity -= normal * into;
-            return new ContactPoint { normal = normal, point = c - normal * r };
+            return new ContactPoint { normal = normal };
         }
     }
 }

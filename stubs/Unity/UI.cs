@@ -27,7 +27,6 @@ namespace UnityEngine.UI
     public class Text : Behaviour
     {
         public string text;
-        public Color color;
     }
 
     public class Selectable : Behaviour
@@ -42,36 +41,14 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
-        bool on;
-        public bool isOn
-        {
-            get => on;
-            set
-            {
-                if (on == value) return;
-                on = value;
-                onValueChanged.Invoke(value);
-            }
-        }
+        public bool isOn;
     }
 
     public class Slider : Selectable
     {
         public float minValue, maxValue = 1;
-        public UnityEvent<float> onValueChanged = new UnityEvent<float>();
         float current;
-        public float value
-        {
-            get => current;
-            set
-            {
-                value = Math.Clamp(value, minValue, maxValue);
-                if (current == value) return;
-                current = value;
-                onValueChanged.Invoke(value);
-            }
-        }
+        public float value { get => current; set => current = Math.Clamp(value, minValue, maxValue); }
     }
 
     public class Dropdown : Selectable
@@ -134,7 +111,6 @@ namespace TMPro
 
     public class TMP_InputField : Behaviour
     {
-        public bool interactable = true;
         public TMP_Text textComponent;
         public UnityEvent<string> onValueChanged = new UnityEvent<string>();
         string current = "";

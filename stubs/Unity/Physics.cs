@@ -109,6 +109,8 @@ namespace UnityEngine
         internal static void Simulate(float dt)
         {
             List<Collider> colliders = Colliders().ToList();
+            Dictionary<Collider, Rigidbody> bodies = colliders.ToDictionary(c => c, Body);
+            List<BoxCollider> walls = colliders.OfType<BoxCollider>().Where(c => !c.isTrigger && bodies[c] == null).ToList();
             foreach (Rigidbody body in Engine.LiveComponents<Rigidbody>().Where(b => !b.isKinematic).ToList())
             {
                 body.velocity += body.force / body.mass * dt;
@@ -117,8 +119,8 @@ namespace UnityEngine
                 body.transform.position += body.velocity * dt;
                 var contacts = new Dictionary<GameObject, List<ContactPoint>>();
                 foreach (Collider own in body.GetComponentsInChildren<Collider>().Where(c => !c.isTrigger))
-                    foreach (Collider wall in colliders.Where(c => c is BoxCollider && !c.isTrigger && Body(c) == null))
-                        if (PushOut(body, own, (BoxCollider)wall) is ContactPoint contact)
+                    foreach (BoxCollider wall in walls)
+                        if (PushOut(body, own, wall) is ContactPoint contact)
                         {
                             if (!contacts.ContainsKey(wall.gameObject)) contacts[wall.gameObject] = new List<ContactPoint>();
                             contacts[wall.gameObject].Add(contact);
@@ -129,7 +131,7 @@ namespace UnityEngine
 
             var now = new HashSet<(Collider, Collider)>();
             foreach (Collider trigger in colliders.Where(c => c.isTrigger))
-                foreach (Collider other in colliders.Where(c => c != trigger && Body(c) != null && Body(c) != Body(trigger)))
+                foreach (Collider other in colliders.Where(c => c != trigger && bodies[c] != null && bodies[c] != bodies[trigger]))
                     if (other.Overlaps(trigger)) now.Add((other, trigger));
             foreach (var pair in now)
                 Notify(pair, touching.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");

@@ -42,7 +42,7 @@ public static class Program
 public static class Commands
 {
     static readonly string Usage = "commands: wait <s> | show | click <obj> | type <obj> <text> | select <obj> <i> | toggle <obj> on|off"
-        + " | slide <obj> <v> | key <KeyCode> <s> | mouse <dx> <s> | remote <nick> create <room>|join|leave|rpc <obj> <method> [args]"
+        + " | slide <obj> <v> | key <KeyCode> <s> | mouse <dx> <s> | remote <nick> create <room>|join|leave|rpc <obj> <method> [args]|call <obj> <method>"
         + " | done | close | quit";
 
     public static bool Run(string line)
@@ -93,7 +93,8 @@ public static class Commands
             case "join": RoomServer.RemoteJoin(w[1]); break;
             case "leave": RoomServer.RemoteLeave(w[1]); break;
             case "rpc": RoomServer.RemoteRpc(w[1], w[3], w[4], w.Skip(5).ToArray()); break;
-            default: throw new ArgumentException("remote <nick> create <room>|join|leave|rpc <object> <method> [args]");
+            case "call": RoomServer.RemoteCall(w[1], w[3], w[4]); break;
+            default: throw new ArgumentException("remote <nick> create <room>|join|leave|rpc <object> <method> [args]|call <object> <method>");
         }
     }
 

@@ -116,4 +116,24 @@ public class ExperimentTests
         Host.Run("click ExitButton", "wait 0.1");
         Assert.Equal("text \"1388\"", Host.Text("CompletedCodeText"));
     }
+
+    [Fact]
+    public void SessionWithARemoteParticipantRecordsBothPlayersAndEndsTheTrialOnContainment()
+    {
+        Host.Login("4096", "lab", "CreateButton");
+        Host.Run("remote 5001 join", "remote 5001 rpc MenuController UpdateLobbyUI", "click PlayButton", "wait 0.1", "remote 5001 rpc GameManager ImInGame", "remote 5001 call GameManager SpawnPlayer");
+        PlayerController local = GameManager.instance.players[0], remote = GameManager.instance.players[1];
+        Assert.Equal(GameObject.Find("SpawnPoint1").transform.position, remote.transform.position);
+        Assert.False(remote.photonView.IsMine);
+
+        Host.Run("click StartSessionButton", "wait 2.1", "key W 1");
+        Assert.Equal(-40, local.transform.position.z, 1);
+        Assert.Equal(new Vector3(5, 1, -45), remote.transform.position);
+        WaitFor(() => Active("ResetPanel"), 300);
+
+        string file = Directory.GetFiles(Path.Combine(Application.dataPath, "OutData", "ExperimentData")).OrderBy(f => f).First();
+        Assert.Contains("FirstPersonHerding_session4096_5001__trialIdentifier01", file);
+        Assert.StartsWith("p0x,p0y,p0z,p0xq,p0yq,p0zq,p0wq,p1x,p1y,p1z,", File.ReadLines(file).First());
+        Assert.StartsWith("-5,1,-45,0,0,0,1,5,1,-45,", File.ReadLines(file).Skip(1).First());
+    }
 }

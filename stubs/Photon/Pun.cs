@@ -1,7 +1,8 @@
 // Stand-in for Photon PUN 2 and Photon Realtime, with an in-process room server in place of Photon's
 // cloud: connecting, rooms by name with players and a master client, callbacks delivered on a later
 // frame, scene loading, networked Instantiate of registered prefabs, and RPCs run locally at once.
-// Remote players are the server's part: RoomServer lets the host act for their clients.
+// Remote players are the server's part: RoomServer lets the host act for their clients, and the one
+// copy of a remote player's object stands for its owner's copy, whose state its stream would bring.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -113,6 +114,16 @@ namespace Photon.Realtime
                     : Convert.ChangeType(queue.Dequeue(), p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
             });
         }
+
+        /// <summary>A remote player's client running a script's method: meanwhile it is the local player.</summary>
+        public static void RemoteCall(string nickName, string objectName, string method)
+        {
+            GameObject target = GameObject.Find(objectName) ?? throw new ArgumentException("no object named " + objectName);
+            Photon.Pun.PhotonNetwork.ActAs(remotes[nickName], () =>
+            {
+                foreach (MonoBehaviour script in target.GetComponents<MonoBehaviour>().ToList()) Engine.Call(script, method);
+            });
+        }
     }
 }
 
@@ -143,8 +154,9 @@ namespace Photon.Pun
                 Debug.Log("RPC " + methodName + " not sent: the client is not in a room");
                 return;
             }
-            bool local = target == RpcTarget.All || target == RpcTarget.AllBuffered || (target == RpcTarget.MasterClient && PhotonNetwork.IsMasterClient);
-            if (local) PhotonNetwork.Execute(gameObject, methodName, _ => parameters);
+            bool local = target == RpcTarget.All || target == RpcTarget.AllBuffered || (target == RpcTarget.MasterClient && PhotonNetwork.Client.IsMasterClient);
+            // this client runs it, but a remote player's object here is its owner's copy and runs it as that client does
+            if (local) PhotonNetwork.ActAs(Owner == PhotonNetwork.Client ? null : Owner, () => PhotonNetwork.Execute(gameObject, methodName, _ => parameters));
         }
     }
 
@@ -174,7 +186,10 @@ namespace Photon.Pun
         /// <summary>The prefabs that PhotonNetwork.Instantiate can make, by name, as a Resources folder holds them.</summary>
         public static readonly Dictionary<string, GameObject> Prefabs = new Dictionary<string, GameObject>();
         public static int SendRate = 30, SerializationRate = 10;
-        public static Player LocalPlayer { get; private set; } = new Player();
+        /// <summary>This client's player, or the remote player whose client the host is acting as.</summary>
+        public static Player LocalPlayer => actingAs ?? Client;
+        internal static Player Client = new Player();
+        static Player actingAs;
         public static bool IsConnected { get; private set; }
         static List<Action<MonoBehaviourPunCallbacks>> pending = new List<Action<MonoBehaviourPunCallbacks>>();
         static int lastViewId;
@@ -184,7 +199,8 @@ namespace Photon.Pun
             Engine.BeforeFrame += Dispatch;
             Engine.Cleared += () =>
             {
-                LocalPlayer = new Player();
+                Client = new Player();
+                actingAs = null;
                 PhotonServerSettings = new ServerSettings();
                 IsConnected = false;
                 pending.Clear();
@@ -274,6 +290,15 @@ namespace Photon.Pun
         }
 
         public static void Destroy(GameObject target) => UnityEngine.Object.Destroy(target);
+
+        /// <summary>Runs an action as that player's client (this client's when null).</summary>
+        internal static void ActAs(Player player, Action action)
+        {
+            Player acting = actingAs;
+            actingAs = player;
+            try { action(); }
+            finally { actingAs = acting; }
+        }
 
         /// <summary>Runs the [PunRPC] methods of that name on the object's scripts.</summary>
         internal static void Execute(GameObject target, string methodName, Func<ParameterInfo[], object[]> arguments)

@@ -13,8 +13,6 @@ public static class Program
 {
     public static int Main(string[] args)
     {
-        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
-        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         if (args.Length == 0)
         {
             Console.WriteLine("usage: dotnet run --project example -- <Scene> [--participant]");
@@ -52,7 +50,7 @@ public static class Commands
         switch (w[0])
         {
             case "quit": return false;
-            case "wait": Engine.Run(float.Parse(w[1])); break;
+            case "wait": Engine.Run(float.Parse(w[1], CultureInfo.InvariantCulture)); break;
             case "show": Show().ForEach(Console.WriteLine); break;
             case "click":
                 Button button = Find<Button>(w[1]);
@@ -66,15 +64,15 @@ public static class Commands
                 if (!toggle.interactable) throw new InvalidOperationException(w[1] + " is not interactable");
                 toggle.isOn = w[2] == "on";
                 break;
-            case "slide": Find<Slider>(w[1]).value = float.Parse(w[2]); break;
+            case "slide": Find<Slider>(w[1]).value = float.Parse(w[2], CultureInfo.InvariantCulture); break;
             case "key":
                 Input.Hold(Enum.Parse<KeyCode>(w[1]));
-                Engine.Run(float.Parse(w[2]));
+                Engine.Run(float.Parse(w[2], CultureInfo.InvariantCulture));
                 Input.Release();
                 break;
             case "mouse":
-                Input.MoveMouse(float.Parse(w[1]));
-                Engine.Run(float.Parse(w[2]));
+                Input.MoveMouse(float.Parse(w[1], CultureInfo.InvariantCulture));
+                Engine.Run(float.Parse(w[2], CultureInfo.InvariantCulture));
                 Input.Release();
                 break;
             case "remote": Remote(w); break;

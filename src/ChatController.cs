@@ -30,6 +30,6 @@ public class ChatController : MonoBehaviourPunCallbacks
 
 	public override void OnPlayerLeftRoom(Player otherPlayer)
 	{
-		phView.RPC("SendChat", RpcTarget.All, otherPlayer, "DISCONNECTED");
+		SendChat(otherPlayer, "DISCONNECTED");
 	}
 }

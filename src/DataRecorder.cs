@@ -6,7 +6,7 @@ public class DataRecorder : MonoBehaviour
     string filePath;
     StreamWriter fs;
 
-    [SerializeField]
+    [System.NonSerialized]
     private bool recordData = false;
 
     public void InitializeDataRecording(string fileName, string path, string header)

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using Photon.Pun;
 using Photon.Realtime;
 using UnityEngine;
@@ -66,7 +67,6 @@ public class GameManager : MonoBehaviourPunCallbacks
 
     void Awake()
     {
-        instance = this;
         // make sure the instance is empty
         // if it's not and the current instance isn't this, then it's a duplicate
         // destroy it
@@ -337,7 +337,7 @@ public class GameManager : MonoBehaviourPunCallbacks
         sessionOverPanel.SetActive(true);
         yield return new WaitForSeconds(4.0f);
         sessionOverPanel.SetActive(false);
-        photonView.RPC("ExitToThankYouScene", RpcTarget.All);
+        ExitToThankYouScene();
     }
 
     [PunRPC]
@@ -654,13 +654,13 @@ public class GameManager : MonoBehaviourPunCallbacks
         {
             for (int numPlayer = 0; numPlayer < players.Length; numPlayer++)
             {
-                playerDataLine = playerDataLine + players[numPlayer].transform.position.x + "," 
-                                 + players[numPlayer].transform.position.y + ","
-                                 + players[numPlayer].transform.position.z + ","
-                                 + players[numPlayer].transform.rotation.x + ","
-                                 + players[numPlayer].transform.rotation.y + ","
-                                 + players[numPlayer].transform.rotation.z + ","
-                                 + players[numPlayer].transform.rotation.w + ",";
+                playerDataLine = playerDataLine + players[numPlayer].transform.position.x.ToString(CultureInfo.InvariantCulture) + "," 
+                                 + players[numPlayer].transform.position.y.ToString(CultureInfo.InvariantCulture) + ","
+                                 + players[numPlayer].transform.position.z.ToString(CultureInfo.InvariantCulture) + ","
+                                 + players[numPlayer].transform.rotation.x.ToString(CultureInfo.InvariantCulture) + ","
+                                 + players[numPlayer].transform.rotation.y.ToString(CultureInfo.InvariantCulture) + ","
+                                 + players[numPlayer].transform.rotation.z.ToString(CultureInfo.InvariantCulture) + ","
+                                 + players[numPlayer].transform.rotation.w.ToString(CultureInfo.InvariantCulture) + ",";
                 
             }
         }
@@ -671,13 +671,13 @@ public class GameManager : MonoBehaviourPunCallbacks
         {
             for (int numHerder = 0; numHerder < herderAgents.Length; numHerder++)
             {
-                herderDataLine = herderDataLine + herderAgents[numHerder].transform.position.x + "," 
-                                 + herderAgents[numHerder].transform.position.y + ","
-                                 + herderAgents[numHerder].transform.position.z + ","
-                                 + herderAgents[numHerder].transform.rotation.x + ","
-                                 + herderAgents[numHerder].transform.rotation.y + ","
-                                 + herderAgents[numHerder].transform.rotation.z + ","
-                                 + herderAgents[numHerder].transform.rotation.w + ",";
+                herderDataLine = herderDataLine + herderAgents[numHerder].transform.position.x.ToString(CultureInfo.InvariantCulture) + "," 
+                                 + herderAgents[numHerder].transform.position.y.ToString(CultureInfo.InvariantCulture) + ","
+                                 + herderAgents[numHerder].transform.position.z.ToString(CultureInfo.InvariantCulture) + ","
+                                 + herderAgents[numHerder].transform.rotation.x.ToString(CultureInfo.InvariantCulture) + ","
+                                 + herderAgents[numHerder].transform.rotation.y.ToString(CultureInfo.InvariantCulture) + ","
+                                 + herderAgents[numHerder].transform.rotation.z.ToString(CultureInfo.InvariantCulture) + ","
+                                 + herderAgents[numHerder].transform.rotation.w.ToString(CultureInfo.InvariantCulture) + ",";
                 
             }
         }
@@ -688,18 +688,18 @@ public class GameManager : MonoBehaviourPunCallbacks
         {
             for (int numTarget = 0; numTarget < targetAgents.Length; numTarget++)
             {
-                targetDataLine = targetDataLine + targetAgents[numTarget].transform.position.x + "," 
-                                 + targetAgents[numTarget].transform.position.y + ","
-                                 + targetAgents[numTarget].transform.position.z + ","
-                                 + targetAgents[numTarget].transform.rotation.x + ","
-                                 + targetAgents[numTarget].transform.rotation.y + ","
-                                 + targetAgents[numTarget].transform.rotation.z + ","
-                                 + targetAgents[numTarget].transform.rotation.w + ",";
+                targetDataLine = targetDataLine + targetAgents[numTarget].transform.position.x.ToString(CultureInfo.InvariantCulture) + "," 
+                                 + targetAgents[numTarget].transform.position.y.ToString(CultureInfo.InvariantCulture) + ","
+                                 + targetAgents[numTarget].transform.position.z.ToString(CultureInfo.InvariantCulture) + ","
+                                 + targetAgents[numTarget].transform.rotation.x.ToString(CultureInfo.InvariantCulture) + ","
+                                 + targetAgents[numTarget].transform.rotation.y.ToString(CultureInfo.InvariantCulture) + ","
+                                 + targetAgents[numTarget].transform.rotation.z.ToString(CultureInfo.InvariantCulture) + ","
+                                 + targetAgents[numTarget].transform.rotation.w.ToString(CultureInfo.InvariantCulture) + ",";
                 
                 // target velocities
-                targetDataLine = targetDataLine + targetAgents[numTarget].GetComponent<Rigidbody>().velocity.x + "," 
-                                 + targetAgents[numTarget].GetComponent<Rigidbody>().velocity.y + ","
-                                 + targetAgents[numTarget].GetComponent<Rigidbody>().velocity.z + ",";
+                targetDataLine = targetDataLine + targetAgents[numTarget].GetComponent<Rigidbody>().velocity.x.ToString(CultureInfo.InvariantCulture) + "," 
+                                 + targetAgents[numTarget].GetComponent<Rigidbody>().velocity.y.ToString(CultureInfo.InvariantCulture) + ","
+                                 + targetAgents[numTarget].GetComponent<Rigidbody>().velocity.z.ToString(CultureInfo.InvariantCulture) + ",";
                 
                 // target contained or not
                 targetDataLine = targetDataLine + 
@@ -719,20 +719,20 @@ public class GameManager : MonoBehaviourPunCallbacks
         {
             for (int numObstacle = 0; numObstacle < trObstacles.Length; numObstacle++)
             {
-                obstacleDataLine = obstacleDataLine + trObstacles[numObstacle].transform.position.x + "," 
-                                 + trObstacles[numObstacle].transform.position.y + ","
-                                 + trObstacles[numObstacle].transform.position.z + ",";
+                obstacleDataLine = obstacleDataLine + trObstacles[numObstacle].transform.position.x.ToString(CultureInfo.InvariantCulture) + "," 
+                                 + trObstacles[numObstacle].transform.position.y.ToString(CultureInfo.InvariantCulture) + ","
+                                 + trObstacles[numObstacle].transform.position.z.ToString(CultureInfo.InvariantCulture) + ",";
                 
             }
         }
         
         // goal position
-        string conZoneDataLine = containmentZone.transform.position.x + "," 
-                                 + containmentZone.transform.position.y + ","
-                                 + containmentZone.transform.position.z + ",";
+        string conZoneDataLine = containmentZone.transform.position.x.ToString(CultureInfo.InvariantCulture) + "," 
+                                 + containmentZone.transform.position.y.ToString(CultureInfo.InvariantCulture) + ","
+                                 + containmentZone.transform.position.z.ToString(CultureInfo.InvariantCulture) + ",";
 
         // time
-        string timeDataLine = Time.timeSinceLevelLoad.ToString();
+        string timeDataLine = Time.timeSinceLevelLoad.ToString(CultureInfo.InvariantCulture);
         
         // combine all the data into one line
         string dataLine = playerDataLine + herderDataLine + targetDataLine + obstacleDataLine + conZoneDataLine + timeDataLine;
@@ -761,7 +761,7 @@ public class GameManager : MonoBehaviourPunCallbacks
         for (int i = 0; i < deck.Length; i++)
         {
             int temp = deck[i];
-            int randomIndex = Random.Range(0, deck.Length);
+            int randomIndex = Random.Range(i, deck.Length);
             deck[i] = deck[randomIndex];
             deck[randomIndex] = temp;
         }

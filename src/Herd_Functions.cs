@@ -124,12 +124,15 @@ public class Herd_Functions : MonoBehaviour
             if (animal.GetComponent<TargetMovement_Controller>().active)
             {
                 Vector3 animalPos = animal.GetComponent<Transform>().position;
-                COM = new Vector3(COM.x + animalPos.x, animalPos.y, COM.z + animalPos.z);
+                COM = new Vector3(COM.x + animalPos.x, COM.y + animalPos.y, COM.z + animalPos.z);
                 activeNum++;
             }
         }
 
-        COM /= activeNum;
+        if (activeNum > 0)
+        {
+            COM /= activeNum;
+        }
 
         return COM;
     }

@@ -25,15 +25,15 @@ public class Herder_Head_DMPController : MonoBehaviour
 
         if (currentTarget == null) { return; }
 
-        float g_phi = Vector3.SignedAngle(currentTarget.position - this.transform.position, transform.forward, Vector3.up);
+        float g_phi = Vector3.SignedAngle(currentTarget.position - this.transform.position, playerCamera.transform.forward, Vector3.up);
         float myAngle = transform.eulerAngles.y - g_phi;
         Debug.Log(g_phi.ToString() + "  " + myAngle.ToString());
-        float g_ddPhi = -b * aDx - kg * myAngle;
+        float g_ddPhi = -b * aDx - kg * g_phi;
 
-        aDx = g_ddPhi * Time.deltaTime;
+        aDx += g_ddPhi * Time.deltaTime;
 
         Quaternion rot = new Quaternion();
-        rot = Quaternion.Euler(new Vector3(0, aDx, 0));
+        rot = playerCamera.transform.localRotation * Quaternion.Euler(new Vector3(0, aDx * Time.deltaTime, 0));
         Debug.Log(rot);
         playerCamera.transform.localRotation = rot;
     }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public class TargetOrderInfo
@@ -30,17 +31,17 @@ public class LoadParticipantTargetOrder : MonoBehaviour
         string[] lineSections = splitText[trialID].Split(',');
         if(expFolder=="ExperimentB")
         {
-            TargetOrderInfo participantTargetOrderInfo = new TargetOrderInfo((int)float.Parse(lineSections[0]), 1, 3);
+            TargetOrderInfo participantTargetOrderInfo = new TargetOrderInfo((int)float.Parse(lineSections[0], CultureInfo.InvariantCulture), 1, 3);
 
-            participantTargetOrderInfo.targetOrder[0] = (int)float.Parse(lineSections[1]);
-            participantTargetOrderInfo.targetOrder[1] = (int)float.Parse(lineSections[2]);
-            participantTargetOrderInfo.targetOrder[2] = (int)float.Parse(lineSections[3]);
+            participantTargetOrderInfo.targetOrder[0] = (int)float.Parse(lineSections[1], CultureInfo.InvariantCulture);
+            participantTargetOrderInfo.targetOrder[1] = (int)float.Parse(lineSections[2], CultureInfo.InvariantCulture);
+            participantTargetOrderInfo.targetOrder[2] = (int)float.Parse(lineSections[3], CultureInfo.InvariantCulture);
 
             return participantTargetOrderInfo.targetOrder;
         }
         else
         {
-            TargetOrderInfo participantTargetOrderInfo = new TargetOrderInfo((int)float.Parse(lineSections[0]), 2, 5);
+            TargetOrderInfo participantTargetOrderInfo = new TargetOrderInfo((int)float.Parse(lineSections[0], CultureInfo.InvariantCulture), 2, 5);
 
             participantTargetOrderInfo.targetOrder[0] = int.Parse(lineSections[2]);
             participantTargetOrderInfo.targetOrder[1] = int.Parse(lineSections[3]);

@@ -135,7 +135,9 @@ public class MenuController : MonoBehaviourPunCallbacks
                 playButton.interactable = false;
             }
             exitButton.interactable = true;
+            int iniFileIndex = iniFileNameDropdown.value;
             GetIniFileNamesForDropdown();
+            iniFileNameDropdown.value = iniFileIndex;
         }
         else
         {

@@ -94,7 +94,7 @@ public class PlayerController : MonoBehaviourPunCallbacks, IPunObservable
     {
         bool master = Photon.Pun.PhotonNetwork.IsMasterClient;
 
-        if (photonView.IsMine)
+        if (photonView.IsMine && active)
         {
             Move();
         }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using UnityEngine.UI;
 
 public class PlotExperimentData : MonoBehaviour
@@ -84,10 +85,10 @@ public class PlotExperimentData : MonoBehaviour
         {
             // find all the files
             InitializeSessionData(SimulationManager.instance.experimentFolder, SimulationManager.instance.sessionIDs[i]);
-            filePath = filePaths[trialIndex];
 
             try
             {
+                filePath = filePaths[trialIndex];
                 string fileData;
                 using (var streamReader = new StreamReader(filePath))
                 {
@@ -117,10 +118,10 @@ public class PlotExperimentData : MonoBehaviour
         Line.Clear();
 
         numberHerders = numHerders;
-        filePath = filePaths[trialIndex];
 
         try
         {
+            filePath = filePaths[trialIndex];
             string fileData;
             using (var streamReader = new StreamReader(filePath))
             {
@@ -175,7 +176,7 @@ public class PlotExperimentData : MonoBehaviour
                 if (i == startOffSet){
 
                     lr.positionCount = 2; 
-                    newPosition = new Vector3(float.Parse(dataHere[0 + offSetNum]), 0.05f, float.Parse(dataHere[2 + offSetNum]));
+                    newPosition = new Vector3(float.Parse(dataHere[0 + offSetNum], CultureInfo.InvariantCulture), 0.05f, float.Parse(dataHere[2 + offSetNum], CultureInfo.InvariantCulture));
                     lr.SetPosition(0, newPosition);
                     lr.SetPosition(1, newPosition);
 
@@ -184,7 +185,7 @@ public class PlotExperimentData : MonoBehaviour
                 else
                 {
                     lr.positionCount++;
-                    newPosition = new Vector3(float.Parse(dataHere[0 + offSetNum]), 0.05f, float.Parse(dataHere[2 + offSetNum]));
+                    newPosition = new Vector3(float.Parse(dataHere[0 + offSetNum], CultureInfo.InvariantCulture), 0.05f, float.Parse(dataHere[2 + offSetNum], CultureInfo.InvariantCulture));
                     lr.SetPosition(trackPositions, newPosition);
                     trackPositions++;
                 }
@@ -204,10 +205,10 @@ public class PlotExperimentData : MonoBehaviour
 
         for(int n = 0; n < numberHerders; n++)
         {
-            Vector3 startPos = new Vector3(float.Parse(dataHereInitial[0 + offSetNum]), 0.05f, float.Parse(dataHereInitial[2 + offSetNum]));
-            Vector3 endPos = new Vector3(float.Parse(dataHereFinal[0 + offSetNum]), 0.05f, float.Parse(dataHereFinal[2 + offSetNum]));
+            Vector3 startPos = new Vector3(float.Parse(dataHereInitial[0 + offSetNum], CultureInfo.InvariantCulture), 0.05f, float.Parse(dataHereInitial[2 + offSetNum], CultureInfo.InvariantCulture));
+            Vector3 endPos = new Vector3(float.Parse(dataHereFinal[0 + offSetNum], CultureInfo.InvariantCulture), 0.05f, float.Parse(dataHereFinal[2 + offSetNum], CultureInfo.InvariantCulture));
 
-            Quaternion herderRotation = new Quaternion(float.Parse(dataHereFinal[3 + offSetNum]), float.Parse(dataHereFinal[4 + offSetNum]), float.Parse(dataHereFinal[5 + offSetNum]), float.Parse(dataHereFinal[6 + offSetNum]));
+            Quaternion herderRotation = new Quaternion(float.Parse(dataHereFinal[3 + offSetNum], CultureInfo.InvariantCulture), float.Parse(dataHereFinal[4 + offSetNum], CultureInfo.InvariantCulture), float.Parse(dataHereFinal[5 + offSetNum], CultureInfo.InvariantCulture), float.Parse(dataHereFinal[6 + offSetNum], CultureInfo.InvariantCulture));
 
             Vector3 delta = endPos - startPos;
 

@@ -5,6 +5,7 @@ using Random = UnityEngine.Random;
 using TMPro;
 using System;
 using System.IO;
+using System.Globalization;
 public class RLTS_SimulationManager : MonoBehaviour
 {
     [Header("Herding Task Agents and Settings")]
@@ -54,10 +55,10 @@ public class RLTS_SimulationManager : MonoBehaviour
     public static RLTS_SimulationManager instance { get; private set; }
     void Awake()
     {
-        instance = this;
         if (instance != null && instance != this)
         {
             Destroy(this);
+            return;
         }
         instance = this;
     }
@@ -152,8 +153,8 @@ public class RLTS_SimulationManager : MonoBehaviour
         if (drawHerderPaths == true)
         {
             linePosCount = 0;
+            DrawHerderPaths();
         }
-        DrawHerderPaths();
         StartCoroutine(OnStartTrial());
     } // end SetupTrial()
 
@@ -452,7 +453,7 @@ public class RLTS_SimulationManager : MonoBehaviour
         {
             for (int i = 0; i < herderAgents.Length; i++)
             {
-                herders += herderAgents[i].transform.position.x + "," + herderAgents[i].transform.position.y + "," + herderAgents[i].transform.position.z + "," + herderAgents[i].transform.rotation.x + "," + herderAgents[i].transform.rotation.y + "," + herderAgents[i].transform.rotation.z + "," + herderAgents[i].transform.rotation.w + ",";
+                herders += herderAgents[i].transform.position.x.ToString(CultureInfo.InvariantCulture) + "," + herderAgents[i].transform.position.y.ToString(CultureInfo.InvariantCulture) + "," + herderAgents[i].transform.position.z.ToString(CultureInfo.InvariantCulture) + "," + herderAgents[i].transform.rotation.x.ToString(CultureInfo.InvariantCulture) + "," + herderAgents[i].transform.rotation.y.ToString(CultureInfo.InvariantCulture) + "," + herderAgents[i].transform.rotation.z.ToString(CultureInfo.InvariantCulture) + "," + herderAgents[i].transform.rotation.w.ToString(CultureInfo.InvariantCulture) + ",";
             }
         }
 
@@ -461,8 +462,8 @@ public class RLTS_SimulationManager : MonoBehaviour
         {
             for (int i = 0; i < targetAgents.Length; i++)
             {
-                targets += targetAgents[i].transform.position.x + "," + targetAgents[i].transform.position.y + "," + targetAgents[i].transform.position.z + "," + targetAgents[i].transform.rotation.x + "," + targetAgents[i].transform.rotation.y + "," + targetAgents[i].transform.rotation.z + "," + targetAgents[i].transform.rotation.w + ",";
-                targets += targetAgents[i].GetComponent<Rigidbody>().velocity.x + "," + targetAgents[i].GetComponent<Rigidbody>().velocity.y + "," + targetAgents[i].GetComponent<Rigidbody>().velocity.z + ",";
+                targets += targetAgents[i].transform.position.x.ToString(CultureInfo.InvariantCulture) + "," + targetAgents[i].transform.position.y.ToString(CultureInfo.InvariantCulture) + "," + targetAgents[i].transform.position.z.ToString(CultureInfo.InvariantCulture) + "," + targetAgents[i].transform.rotation.x.ToString(CultureInfo.InvariantCulture) + "," + targetAgents[i].transform.rotation.y.ToString(CultureInfo.InvariantCulture) + "," + targetAgents[i].transform.rotation.z.ToString(CultureInfo.InvariantCulture) + "," + targetAgents[i].transform.rotation.w.ToString(CultureInfo.InvariantCulture) + ",";
+                targets += targetAgents[i].GetComponent<Rigidbody>().velocity.x.ToString(CultureInfo.InvariantCulture) + "," + targetAgents[i].GetComponent<Rigidbody>().velocity.y.ToString(CultureInfo.InvariantCulture) + "," + targetAgents[i].GetComponent<Rigidbody>().velocity.z.ToString(CultureInfo.InvariantCulture) + ",";
 
                 targets += targetAgents[i].GetComponent<TargetMovement_Controller>().targetContained + ",";
                 targets += targetAgents[i].GetComponent<TargetMovement_Controller>().targetRunning + ",";
@@ -474,14 +475,14 @@ public class RLTS_SimulationManager : MonoBehaviour
         {
             for (int i = 0; i < trObstacles.Length; i++)
             {
-                obstacles += trObstacles[i].transform.position.x + "," + trObstacles[i].transform.position.y + "," + trObstacles[i].transform.position.z + ",";
+                obstacles += trObstacles[i].transform.position.x.ToString(CultureInfo.InvariantCulture) + "," + trObstacles[i].transform.position.y.ToString(CultureInfo.InvariantCulture) + "," + trObstacles[i].transform.position.z.ToString(CultureInfo.InvariantCulture) + ",";
             }
         }
 
 
-        containmentZone = this.containmentZone.transform.position.x + "," + this.containmentZone.transform.position.y + "," + this.containmentZone.transform.position.z + "," ;
+        containmentZone = this.containmentZone.transform.position.x.ToString(CultureInfo.InvariantCulture) + "," + this.containmentZone.transform.position.y.ToString(CultureInfo.InvariantCulture) + "," + this.containmentZone.transform.position.z.ToString(CultureInfo.InvariantCulture) + "," ;
 
-        time = Time.timeSinceLevelLoad.ToString();
+        time = Time.timeSinceLevelLoad.ToString(CultureInfo.InvariantCulture);
 
         return herders + targets + obstacles + containmentZone + time;
     }

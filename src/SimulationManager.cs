@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Linq;
 using System.IO;
+using System.Globalization;
 using UnityEngine.UI;
 using TMPro;
 
@@ -331,9 +332,8 @@ public class SimulationManager : MonoBehaviour
 	    if (drawHerderPaths == true)
 	    {
 	        linePosCount = 0;
+	        DrawHerderPaths();
 	    }
-
-        DrawHerderPaths();
 
 	    if(saveData.isOn == true)
 	    {
@@ -636,8 +636,8 @@ public Toggle saveData;
 		{
 			for(int i = 0; i < herderAgents.Length; i++)
 			{
-				herderAgentsFileData = herderAgentsFileData + herderAgents[i].transform.position.x +","+ herderAgents[i].transform.position.y +","+ herderAgents[i].transform.position.z +","+
-															  herderAgents[i].transform.rotation.x +","+ herderAgents[i].transform.rotation.y +","+ herderAgents[i].transform.rotation.z +","+ herderAgents[i].transform.rotation.w +",";
+				herderAgentsFileData = herderAgentsFileData + herderAgents[i].transform.position.x.ToString(CultureInfo.InvariantCulture) +","+ herderAgents[i].transform.position.y.ToString(CultureInfo.InvariantCulture) +","+ herderAgents[i].transform.position.z.ToString(CultureInfo.InvariantCulture) +","+
+															  herderAgents[i].transform.rotation.x.ToString(CultureInfo.InvariantCulture) +","+ herderAgents[i].transform.rotation.y.ToString(CultureInfo.InvariantCulture) +","+ herderAgents[i].transform.rotation.z.ToString(CultureInfo.InvariantCulture) +","+ herderAgents[i].transform.rotation.w.ToString(CultureInfo.InvariantCulture) +",";
 			}
 		}
 
@@ -646,9 +646,9 @@ public Toggle saveData;
 		{
 			for(int i = 0; i < targetAgents.Length; i++)
 			{
-				targetAgentsFileData = targetAgentsFileData + targetAgents[i].transform.position.x +","+ targetAgents[i].transform.position.y +","+ targetAgents[i].transform.position.z +","+
-							  			 targetAgents[i].transform.rotation.x +","+ targetAgents[i].transform.rotation.y +","+ targetAgents[i].transform.rotation.z +","+ targetAgents[i].transform.rotation.w +",";
-				targetAgentsFileData = targetAgentsFileData + targetAgents[i].GetComponent<Rigidbody>().velocity.x +","+ targetAgents[i].GetComponent<Rigidbody>().velocity.y +","+ targetAgents[i].GetComponent<Rigidbody>().velocity.z +",";
+				targetAgentsFileData = targetAgentsFileData + targetAgents[i].transform.position.x.ToString(CultureInfo.InvariantCulture) +","+ targetAgents[i].transform.position.y.ToString(CultureInfo.InvariantCulture) +","+ targetAgents[i].transform.position.z.ToString(CultureInfo.InvariantCulture) +","+
+							  			 targetAgents[i].transform.rotation.x.ToString(CultureInfo.InvariantCulture) +","+ targetAgents[i].transform.rotation.y.ToString(CultureInfo.InvariantCulture) +","+ targetAgents[i].transform.rotation.z.ToString(CultureInfo.InvariantCulture) +","+ targetAgents[i].transform.rotation.w.ToString(CultureInfo.InvariantCulture) +",";
+				targetAgentsFileData = targetAgentsFileData + targetAgents[i].GetComponent<Rigidbody>().velocity.x.ToString(CultureInfo.InvariantCulture) +","+ targetAgents[i].GetComponent<Rigidbody>().velocity.y.ToString(CultureInfo.InvariantCulture) +","+ targetAgents[i].GetComponent<Rigidbody>().velocity.z.ToString(CultureInfo.InvariantCulture) +",";
 				targetAgentsFileData = targetAgentsFileData + targetAgents[i].GetComponent<TargetMovement_Controller>().targetContained +",";
 				targetAgentsFileData = targetAgentsFileData + targetAgents[i].GetComponent<TargetMovement_Controller>().targetRunning +",";
 			}
@@ -659,15 +659,15 @@ public Toggle saveData;
 		{
 			for(int i = 0; i < trObstacles.Length; i++)
 			{
-				obstacleAgentsFileData = obstacleAgentsFileData + trObstacles[i].transform.position.x +","+ trObstacles[i].transform.position.y +","+ trObstacles[i].transform.position.z +",";
+				obstacleAgentsFileData = obstacleAgentsFileData + trObstacles[i].transform.position.x.ToString(CultureInfo.InvariantCulture) +","+ trObstacles[i].transform.position.y.ToString(CultureInfo.InvariantCulture) +","+ trObstacles[i].transform.position.z.ToString(CultureInfo.InvariantCulture) +",";
 			}
 		}
 
 		string containAreaFileData = "";
-		containAreaFileData = containmentArea.transform.position.x+","+containmentArea.transform.position.y+","+containmentArea.transform.position.z+",";
+		containAreaFileData = containmentArea.transform.position.x.ToString(CultureInfo.InvariantCulture)+","+containmentArea.transform.position.y.ToString(CultureInfo.InvariantCulture)+","+containmentArea.transform.position.z.ToString(CultureInfo.InvariantCulture)+",";
 
 		string timeFileData = "";
-		timeFileData = Time.timeSinceLevelLoad.ToString();
+		timeFileData = Time.timeSinceLevelLoad.ToString(CultureInfo.InvariantCulture);
 		
 		
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using UnityEngine;
 
@@ -45,9 +46,9 @@ public class Simulator_Client : MonoBehaviour {
 			for(int i = 0; i < trialInfo.num_herderagents; i++)
 			{
 				iniHerderSettings newHerder = new iniHerderSettings();
-				newHerder.xpos = float.Parse(aData[d]);	d++;
-				newHerder.zpos = float.Parse(aData[d]); d++;
-				newHerder.heading_angle = float.Parse(aData[d]); d++;
+				newHerder.xpos = float.Parse(aData[d], CultureInfo.InvariantCulture);	d++;
+				newHerder.zpos = float.Parse(aData[d], CultureInfo.InvariantCulture); d++;
+				newHerder.heading_angle = float.Parse(aData[d], CultureInfo.InvariantCulture); d++;
 				herderSettings.Add(newHerder);
 			}
 			
@@ -55,8 +56,8 @@ public class Simulator_Client : MonoBehaviour {
 			for(int i = 0; i < trialInfo.num_targets; i++)
 			{
 				iniTargetSettings newTarget = new iniTargetSettings();
-				newTarget.xpos = float.Parse(aData[d]);	d++;
-				newTarget.zpos = float.Parse(aData[d]); d++;
+				newTarget.xpos = float.Parse(aData[d], CultureInfo.InvariantCulture);	d++;
+				newTarget.zpos = float.Parse(aData[d], CultureInfo.InvariantCulture); d++;
 				targetSettings.Add(newTarget);
 			}
 			
@@ -64,28 +65,28 @@ public class Simulator_Client : MonoBehaviour {
 			for(int i = 0; i < trialInfo.num_obstacles; i++)
 			{
 				iniObstacleSettings newObstacle = new iniObstacleSettings();
-				newObstacle.xpos = float.Parse(aData[d]);	d++;
-				newObstacle.zpos = float.Parse(aData[d]); d++;
+				newObstacle.xpos = float.Parse(aData[d], CultureInfo.InvariantCulture);	d++;
+				newObstacle.zpos = float.Parse(aData[d], CultureInfo.InvariantCulture); d++;
 				obstacleSettings.Add(newObstacle);
 			}
 			
 			modelSettings = new iniModelSettings();
-			modelSettings.offSet = float.Parse(aData[d]); d++;
-			modelSettings.stopping_distance = float.Parse(aData[d]); d++;
-			modelSettings.b = float.Parse(aData[d]); d++;
-			modelSettings.k_g = float.Parse(aData[d]); d++;
-			modelSettings.c1_g = float.Parse(aData[d]); d++;
-			modelSettings.c2_g = float.Parse(aData[d]); d++;
-			modelSettings.k_t = float.Parse(aData[d]); d++;
-			modelSettings.c3_t = float.Parse(aData[d]); d++;
-			modelSettings.c4_t = float.Parse(aData[d]); d++;
-			modelSettings.c5_t = float.Parse(aData[d]); d++;
-			modelSettings.k_c = float.Parse(aData[d]); d++;
-			modelSettings.c6_c = float.Parse(aData[d]); d++;
-			modelSettings.c7_c = float.Parse(aData[d]); d++;
-			modelSettings.k_o = float.Parse(aData[d]); d++;
-			modelSettings.c8_o = float.Parse(aData[d]); d++;
-			modelSettings.c9_o = float.Parse(aData[d]); d++;
+			modelSettings.offSet = float.Parse(aData[d], CultureInfo.InvariantCulture); d++;
+			modelSettings.stopping_distance = float.Parse(aData[d], CultureInfo.InvariantCulture); d++;
+			modelSettings.b = float.Parse(aData[d], CultureInfo.InvariantCulture); d++;
+			modelSettings.k_g = float.Parse(aData[d], CultureInfo.InvariantCulture); d++;
+			modelSettings.c1_g = float.Parse(aData[d], CultureInfo.InvariantCulture); d++;
+			modelSettings.c2_g = float.Parse(aData[d], CultureInfo.InvariantCulture); d++;
+			modelSettings.k_t = float.Parse(aData[d], CultureInfo.InvariantCulture); d++;
+			modelSettings.c3_t = float.Parse(aData[d], CultureInfo.InvariantCulture); d++;
+			modelSettings.c4_t = float.Parse(aData[d], CultureInfo.InvariantCulture); d++;
+			modelSettings.c5_t = float.Parse(aData[d], CultureInfo.InvariantCulture); d++;
+			modelSettings.k_c = float.Parse(aData[d], CultureInfo.InvariantCulture); d++;
+			modelSettings.c6_c = float.Parse(aData[d], CultureInfo.InvariantCulture); d++;
+			modelSettings.c7_c = float.Parse(aData[d], CultureInfo.InvariantCulture); d++;
+			modelSettings.k_o = float.Parse(aData[d], CultureInfo.InvariantCulture); d++;
+			modelSettings.c8_o = float.Parse(aData[d], CultureInfo.InvariantCulture); d++;
+			modelSettings.c9_o = float.Parse(aData[d], CultureInfo.InvariantCulture); d++;
 		
 			Debug.Log("ini data line read - number of data fields = " + d);
 			

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 [System.Serializable]
@@ -134,9 +135,9 @@ public class iniDataReader : MonoBehaviour
         for(int hi=0; hi<trialInfo.num_players; hi++)
         {
             iniHerderSettings newHerderSettings = new iniHerderSettings();
-            newHerderSettings.xpos = float.Parse(iniLine[li++]);
-            newHerderSettings.zpos = float.Parse(iniLine[li++]);
-            newHerderSettings.heading_angle = float.Parse(iniLine[li++]);
+            newHerderSettings.xpos = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
+            newHerderSettings.zpos = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
+            newHerderSettings.heading_angle = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
 
             herderPlayerSettings.Add(newHerderSettings);
         }
@@ -145,9 +146,9 @@ public class iniDataReader : MonoBehaviour
         for (int ai = 0; ai < trialInfo.num_herderagents; ai++)
         {
             iniHerderSettings newHerderSettings = new iniHerderSettings();
-            newHerderSettings.xpos = float.Parse(iniLine[li++]);
-            newHerderSettings.zpos = float.Parse(iniLine[li++]);
-            newHerderSettings.heading_angle = float.Parse(iniLine[li++]);
+            newHerderSettings.xpos = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
+            newHerderSettings.zpos = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
+            newHerderSettings.heading_angle = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
 
             herderAgentSettings.Add(newHerderSettings);
         }
@@ -157,8 +158,8 @@ public class iniDataReader : MonoBehaviour
         for(int ti=0; ti<trialInfo.num_targets; ti++)
         {
             iniTargetSettings newTargetSettings = new iniTargetSettings();
-            newTargetSettings.xpos = float.Parse(iniLine[li++]);
-            newTargetSettings.zpos = float.Parse(iniLine[li++]);
+            newTargetSettings.xpos = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
+            newTargetSettings.zpos = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
 
             targetSettings.Add(newTargetSettings);
         }
@@ -168,8 +169,8 @@ public class iniDataReader : MonoBehaviour
         for (int oi = 0; oi < trialInfo.num_obstacles; oi++)
         {
             iniObstacleSettings newObstacleSettings = new iniObstacleSettings();
-            newObstacleSettings.xpos = float.Parse(iniLine[li++]);
-            newObstacleSettings.zpos = float.Parse(iniLine[li++]);
+            newObstacleSettings.xpos = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
+            newObstacleSettings.zpos = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
 
             obstacleSettings.Add(newObstacleSettings);
         }
@@ -179,26 +180,26 @@ public class iniDataReader : MonoBehaviour
         if (trialInfo.num_herderagents > 0)
         {
             modelSettings = new iniModelSettings();
-            modelSettings.offSet = float.Parse(iniLine[li++]);
-            modelSettings.stopping_distance = float.Parse(iniLine[li++]);
+            modelSettings.offSet = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
+            modelSettings.stopping_distance = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
 
-            modelSettings.b = float.Parse(iniLine[li++]);
-            modelSettings.k_g = float.Parse(iniLine[li++]);
-            modelSettings.c1_g = float.Parse(iniLine[li++]);
-            modelSettings.c2_g = float.Parse(iniLine[li++]);
+            modelSettings.b = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
+            modelSettings.k_g = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
+            modelSettings.c1_g = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
+            modelSettings.c2_g = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
 
-            modelSettings.k_t = float.Parse(iniLine[li++]);
-            modelSettings.c3_t = float.Parse(iniLine[li++]);
-            modelSettings.c4_t = float.Parse(iniLine[li++]);
-            modelSettings.c5_t = float.Parse(iniLine[li++]);
+            modelSettings.k_t = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
+            modelSettings.c3_t = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
+            modelSettings.c4_t = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
+            modelSettings.c5_t = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
 
-            modelSettings.k_c = float.Parse(iniLine[li++]);
-            modelSettings.c6_c = float.Parse(iniLine[li++]);
-            modelSettings.c7_c = float.Parse(iniLine[li++]);
+            modelSettings.k_c = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
+            modelSettings.c6_c = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
+            modelSettings.c7_c = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
 
-            modelSettings.k_o = float.Parse(iniLine[li++]);
-            modelSettings.c8_o = float.Parse(iniLine[li++]);
-            modelSettings.c9_o = float.Parse(iniLine[li++]);
+            modelSettings.k_o = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
+            modelSettings.c8_o = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
+            modelSettings.c9_o = float.Parse(iniLine[li++], CultureInfo.InvariantCulture);
         }
     }
 }

@@ -65,6 +65,11 @@ public class ComponentTests
         Assert.All(placed, p => Assert.True(Mathf.Abs(p.x) <= 20 && Mathf.Abs(p.z) <= 20));
         Assert.All(placed.SelectMany((p, i) => placed.Skip(i + 1).Select(q => Vector3.Distance(p, q))), d => Assert.True(d > 5));
         Assert.Equal(0, functions.NumberOfActiveAnimals());
+
+        // with no animal active the centre is the origin, and an animal is still moved near it
+        Assert.Equal(Vector3.zero, functions.GetHerdCOM());
+        functions.MoveRandomAnimal(0.1f, 0.3f);
+        Assert.Contains(animals, a => Mathf.Abs(a.transform.position.x) < 0.7f && Mathf.Abs(a.transform.position.z) < 0.35f);
     }
 
     [Fact]

@@ -33,6 +33,8 @@ public class ExperimentTests
     [Fact]
     public void SessionRunsBothTrialsToContainmentRecordsThemAndEndsWithTheThankYouCode()
     {
+        // the ini file and the CSVs keep dot decimals whatever the machine's culture
+        using var decimalComma = new DecimalComma();
         StartExperiment();
         Assert.Equal("text \"Number of Trials = 2\"", Host.Text("NumberOfTrialsText"));
         PlayerController player = GameObject.Find("Herders").GetComponentInChildren<PlayerController>();
@@ -43,6 +45,7 @@ public class ExperimentTests
         Assert.Single(GameObject.Find("Obstacles").GetComponentsInChildren<ObstacleController>());
         Host.Run("wait 2");
         Assert.True(player.active && Active("ControlInstructions"));
+        Assert.Equal(6.5f, UnityEngine.Object.FindObjectOfType<Herder_DMPController>().modelSettings.offSet);
         WaitFor(() => Active("SessionOverPanel"), 300);
         WaitFor(() => Host.Text("CompletedCodeText") != null, 5);
         Assert.Equal("text \"1000\"", Host.Text("CompletedCodeText"));
@@ -59,8 +62,12 @@ public class ExperimentTests
     public void ActivePlayerWalksWithKeysTurnsWithTheMouseAndGoesHomeWhenTheTrialEnds()
     {
         StartExperiment();
-        Host.Run("click StartSessionButton", "wait 2.1");
         PlayerController player = GameObject.Find("Herders").GetComponentInChildren<PlayerController>();
+        Host.Run("key W 1", "mouse 1 0.2");
+        Assert.Equal(GameObject.Find("SpawnPoint0").transform.position, player.transform.position);
+        Assert.Equal(GameObject.Find("SpawnPoint0").transform.rotation, player.transform.rotation);
+
+        Host.Run("click StartSessionButton", "wait 2.1");
         Assert.Equal(new Vector3(0, 1, -45), player.transform.position);
         Assert.True(player.playerCamera.gameObject.activeInHierarchy);
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);

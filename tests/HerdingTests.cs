@@ -72,6 +72,20 @@ public class HerdingTests
     }
 
     [Fact]
+    public void HeadCameraTurnsToTheTargetWhileTheBodyStands()
+    {
+        SimulationManager sim = Scene();
+        TargetMovement_Controller target = Target(sim, 40, 20);
+        Herder_DMPController herder = Herder(sim, 20, 20, 0);
+        Host.Run("wait 0.02");
+        herder.currentTarget = target.transform;
+        Host.Run("wait 10");
+        Transform head = herder.GetComponent<Herder_Head_DMPController>().playerCamera.transform;
+        Assert.True(Vector3.Angle(head.forward, target.transform.position - herder.transform.position) < 5);
+        Assert.Equal(Quaternion.identity, herder.transform.rotation);
+    }
+
+    [Fact]
     public void AgentFollowsItsTargetOrderAndDropsAContainedTarget()
     {
         SimulationManager sim = Scene();

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -54,4 +55,14 @@ static class Host
     public static string Text(string name) => Commands.Show().FirstOrDefault(l => l.StartsWith(name + ": "))?.Substring(name.Length + 2);
 
     public static bool Logged(string text) => Engine.Log.Any(l => l.Contains(text));
+}
+
+/// <summary>While it lives, the culture is one that writes a decimal comma (de-DE), as on such a machine.</summary>
+sealed class DecimalComma : IDisposable
+{
+    readonly CultureInfo before = CultureInfo.CurrentCulture;
+
+    public DecimalComma() => CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+
+    public void Dispose() => CultureInfo.CurrentCulture = before;
 }

@@ -64,10 +64,11 @@ public class MenuTests
     public void PlayHandsTheSessionAndIniFileOnAndLoadsTheExperiment()
     {
         Host.Login("abcd", "lab", "CreateButton");
-        int b = Commands.Find<Dropdown>("IniFileDropdown").options.FindIndex(o => o.text == "iniSimExperimentB.csv");
-        Host.Run("select IniFileDropdown " + b, "click PlayButton", "wait 0.1");
-        Assert.Equal("sessionabcd_", NetworkManager.instance.sessionString);
-        Assert.Equal("iniSimExperimentB.csv", NetworkManager.instance.iniFileName);
+        string chosen = Commands.Find<Dropdown>("IniFileDropdown").options[1].text;
+        // a player who joins the lobby after the choice leaves it as it is
+        Host.Run("select IniFileDropdown 1", "remote 5001 join", "remote 5001 rpc MenuController UpdateLobbyUI", "click PlayButton", "wait 0.1");
+        Assert.Equal("sessionabcd_5001_", NetworkManager.instance.sessionString);
+        Assert.Equal(chosen, NetworkManager.instance.iniFileName);
         Assert.NotNull(Object.FindObjectOfType<GameManager>());
         Assert.Equal("text \"Number of Trials = 4\"", Host.Text("NumberOfTrialsText"));
     }

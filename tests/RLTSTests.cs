@@ -28,6 +28,8 @@ public class RLTSTests
     [Fact]
     public void AllTargetsContainedEndsTheEpisodeWithPlusOneAndEachTrialHasItsOwnFile()
     {
+        // the CSV keeps dot decimals whatever the machine's culture
+        using var decimalComma = new DecimalComma();
         Start(2);
         TargetMovement_Controller[] first = Targets();
         Contain(first[0]);
@@ -44,6 +46,19 @@ public class RLTSTests
         Assert.Contains("trialIdentifier02", files[1]);
         Assert.EndsWith("t1ct,t1run,cZxpos,cZy,cZz,time", File.ReadLines(files[0]).First());
         Assert.True(File.ReadLines(files[0]).Count() > 10);
+        string[] rows = File.ReadAllLines(files[0]);
+        Assert.All(rows, l => Assert.Equal(rows[0].Split(',').Length, l.Split(',').Length));
+    }
+
+    [Fact]
+    public void WithPathsOffAndNoPathLinesTheTrialStillStartsAndRecords()
+    {
+        Host.Start("RLTS");
+        RLTS_SimulationManager.instance.drawHerderPaths = false;
+        RLTS_SimulationManager.instance.herderPathLines = new LineRenderer[0];
+        Host.Run("wait 0.5");
+        string file = Assert.Single(Directory.GetFiles(Path.Combine(Application.dataPath, "OutData", "RLTSData")));
+        Assert.True(File.ReadLines(file).Count() > 10);
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -14,6 +15,8 @@ public class SimulationTests
     [Fact]
     public void SingleSavedTrialOfExperimentBRunsToContainmentAndRecordsEveryStep()
     {
+        // the CSV keeps dot decimals whatever the machine's culture
+        using var decimalComma = new DecimalComma();
         Host.Start("Simulation");
         Host.Run("wait 0.1", "select ExperimentDropdown 1");
         Assert.Equal("text \"Number of Trials = 4\"", Host.Text("NumberOfTrialsText"));
@@ -31,7 +34,7 @@ public class SimulationTests
         string[] header = lines[0].Split(',');
         Assert.Equal("hA0x", header[0]);
         Assert.Equal(new[] { "t2ct", "t2run", "cZxpos", "cZy", "cZz", "time" }, header.Skip(header.Length - 6));
-        float[] times = lines.Skip(1).Select(l => float.Parse(l.Split(',').Last())).ToArray();
+        float[] times = lines.Skip(1).Select(l => float.Parse(l.Split(',').Last(), CultureInfo.InvariantCulture)).ToArray();
         Assert.All(lines.Skip(1), l => Assert.Equal(header.Length, l.Split(',').Length));
         Assert.All(times.Zip(times.Skip(1)), p => Assert.Equal(0.02f, p.Second - p.First, 3));
         string[] last = lines.Last().Split(',');

@@ -29,6 +29,8 @@ public class SimulatorClientTests
     [Fact]
     public void ParsesTheServersTrialLineAndAnswersDoneForTheNext()
     {
+        // the server sends dot decimals whatever the client machine's culture
+        using var decimalComma = new DecimalComma();
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         var received = new ConcurrentQueue<string>();

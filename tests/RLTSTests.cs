@@ -44,9 +44,9 @@ public class RLTSTests
         Assert.Equal(2, files.Length);
         Assert.Contains("trialIdentifier01", files[0]);
         Assert.Contains("trialIdentifier02", files[1]);
-        Assert.EndsWith("t1ct,t1run,cZxpos,cZy,cZz,time", File.ReadLines(files[0]).First());
-        Assert.True(File.ReadLines(files[0]).Count() > 10);
         string[] rows = File.ReadAllLines(files[0]);
+        Assert.EndsWith("t1ct,t1run,cZxpos,cZy,cZz,time", rows[0]);
+        Assert.True(rows.Length > 10);
         Assert.All(rows, l => Assert.Equal(rows[0].Split(',').Length, l.Split(',').Length));
     }
 

@@ -15,13 +15,13 @@ using UnityEngine.UI;
 
 public class GameManager : MonoBehaviourPunCallbacks
 {
-    [HeaderAttribute("Players")]
+    [Header("Players")]
     public string playerPrefabLocation;
     public Transform[] spawnPoints;
     [HideInInspector] public PlayerController[] players;
     private int playersInGame;
 
-    [HeaderAttribute("Herding Task Agents and Settings")]
+    [Header("Herding Task Agents and Settings")]
     public GameObject herders;
     private Transform[] herderAgents;
     public GameObject targetHerd;
@@ -34,10 +34,10 @@ public class GameManager : MonoBehaviourPunCallbacks
     public string targetPrefab;
     public string obstaclePrefab;
 
-    [HeaderAttribute("Birdseye Camera Settings")]
+    [Header("Birdseye Camera Settings")]
     public Camera birdsEyeCamera;
 
-    [HeaderAttribute("Run Settings")]
+    [Header("Run Settings")]
     public string iniFileName;
     private int numTrials;
     private int trialOrder;
@@ -51,7 +51,7 @@ public class GameManager : MonoBehaviourPunCallbacks
     private iniDataReader inidataReader;
     private int[] randomizedIndices;
 
-    [HeaderAttribute("UI Settings")]
+    [Header("UI Settings")]
     public GameObject newSessionPanel;
     public Text numberOfTrialsText;
     public Button startSessionButton;
@@ -70,13 +70,13 @@ public class GameManager : MonoBehaviourPunCallbacks
         // make sure the instance is empty
         // if it's not and the current instance isn't this, then it's a duplicate
         // destroy it
-        if (GameManager.instance != null && GameManager.instance != this)
+        if (instance != null && instance != this)
         {
             Destroy(this);
         }
         else
         {
-            GameManager.instance = this;
+            instance = this;
         }
         // set the new session panel to be visible
         newSessionPanel.SetActive(true);
@@ -119,7 +119,7 @@ public class GameManager : MonoBehaviourPunCallbacks
         startSessionButton.gameObject.SetActive(true);
 
         // Randomize the order of the trials
-        int[] ar = Enumerable.ToArray(Enumerable.Range(1, numTrials));
+        int[] ar = Enumerable.Range(1, numTrials).ToArray();
         randomizedIndices = TestTrainShuffle(ar);
     }
 
@@ -751,7 +751,7 @@ public class GameManager : MonoBehaviourPunCallbacks
         int[] randTrain = Shuffle(deck[numTestTrials..]);
         
         // concatenate the test and train shuffled trials
-        int[] combinedArr = ((ReadOnlySpan<int>)randTest).ToArray().Concat(((ReadOnlySpan<int>)randTrain).ToArray()).ToArray();
+        int[] combinedArr = randTest.Concat(randTrain).ToArray();
         
         return combinedArr;
     }

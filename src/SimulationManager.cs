@@ -439,11 +439,11 @@ public Toggle saveData;
 		    GameObject newHerderAgent;
 			if(plotExpData == true && sessionDropdown.value != 1)
 			{         
-			    newHerderAgent = (GameObject) Instantiate(herderAgentPrefab, initialHerderInfo[i].initialPosition, initialHerderInfo[i].initialRotation);
+			    newHerderAgent = Instantiate(herderAgentPrefab, initialHerderInfo[i].initialPosition, initialHerderInfo[i].initialRotation);
 			}
 			else
 			{
-			    newHerderAgent = (GameObject) Instantiate(herderAgentPrefab, new Vector3(inidataReader.herderAgentSettings[i].xpos, 1f, inidataReader.herderAgentSettings[i].zpos), Quaternion.Euler(0, inidataReader.herderAgentSettings[i].heading_angle, 0));
+			    newHerderAgent = Instantiate(herderAgentPrefab, new Vector3(inidataReader.herderAgentSettings[i].xpos, 1f, inidataReader.herderAgentSettings[i].zpos), Quaternion.Euler(0, inidataReader.herderAgentSettings[i].heading_angle, 0));
 			}
 
 			herderAgents[i] = newHerderAgent.transform;
@@ -494,7 +494,7 @@ public Toggle saveData;
 		targetAgents = new Rigidbody[numTargets];
 		for(int i = 0; i < numTargets; i++)
 		{
-		    GameObject newTargetAgent = (GameObject) Instantiate(targetPrefab, new Vector3(inidataReader.targetSettings[i].xpos, 0f, inidataReader.targetSettings[i].zpos), Quaternion.identity);
+		    GameObject newTargetAgent = Instantiate(targetPrefab, new Vector3(inidataReader.targetSettings[i].xpos, 0f, inidataReader.targetSettings[i].zpos), Quaternion.identity);
 		    
             targetAgents[i] = newTargetAgent.GetComponentInChildren<Rigidbody>();
             targetAgents[i].transform.parent.SetParent(targetHerd.transform);
@@ -533,7 +533,7 @@ public Toggle saveData;
 		trObstacles = new Transform[numObstacles];
 		for(int i = 0; i < numObstacles; i++)
 		{
-		    GameObject newObstacle = (GameObject) Instantiate(obstaclePrefab, new Vector3(inidataReader.obstacleSettings[i].xpos, 1f, inidataReader.obstacleSettings[i].zpos), Quaternion.identity);
+		    GameObject newObstacle = Instantiate(obstaclePrefab, new Vector3(inidataReader.obstacleSettings[i].xpos, 1f, inidataReader.obstacleSettings[i].zpos), Quaternion.identity);
 		    trObstacles[i] = newObstacle.transform;
 			trObstacles[i].parent = Obstacles.transform;
 		}

@@ -32,8 +32,7 @@ public class Herder_Head_DMPController : MonoBehaviour
 
         aDx += g_ddPhi * Time.deltaTime;
 
-        Quaternion rot = new Quaternion();
-        rot = playerCamera.transform.localRotation * Quaternion.Euler(new Vector3(0, aDx * Time.deltaTime, 0));
+        Quaternion rot = playerCamera.transform.localRotation * Quaternion.Euler(new Vector3(0, aDx * Time.deltaTime, 0));
         Debug.Log(rot);
         playerCamera.transform.localRotation = rot;
     }

@@ -92,8 +92,6 @@ public class PlayerController : MonoBehaviourPunCallbacks, IPunObservable
 
     void Update()
     {
-        bool master = Photon.Pun.PhotonNetwork.IsMasterClient;
-
         if (photonView.IsMine && active)
         {
             Move();

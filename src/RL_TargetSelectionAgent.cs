@@ -16,7 +16,7 @@ public class RL_TargetSelectionAgent : Agent
     // Target rigidbodies (parts of herd not containted yet)
     private Rigidbody[] targets;
     // array for determining which targets have been contained, starts of as an array of falses, and changes the individual targets index to true when contained
-    private bool[] targetsContianed;
+    private bool[] targetsContained;
     // Important Transforms
     private Transform trHerder;
     private Rigidbody rbHerder;
@@ -43,7 +43,7 @@ public class RL_TargetSelectionAgent : Agent
     public void SetTargets(GameObject herd)
     {
         targets = herd.GetComponentsInChildren<Rigidbody>();
-        targetsContianed = new bool[targets.Length];
+        targetsContained = new bool[targets.Length];
     }
 
     public override void CollectObservations(VectorSensor sensor)
@@ -115,18 +115,18 @@ public class RL_TargetSelectionAgent : Agent
 
         for (int i = 0; i < targets.Length; i++)
         {
-            if (targets[i].gameObject.GetComponent<TargetMovement_Controller>().inContainmentArea != targetsContianed[i])
+            if (targets[i].gameObject.GetComponent<TargetMovement_Controller>().inContainmentArea != targetsContained[i])
             {
                 if (targets[i].gameObject.GetComponent<TargetMovement_Controller>().inContainmentArea == true)
                 {
                     Debug.Log("Positive Contained Reward");
                     AddReward(0.2f);
-                    targetsContianed[i] = true;
+                    targetsContained[i] = true;
                 } else
                 {
                     Debug.Log("Negative Uncontained Reward");
                     AddReward(-0.4f);
-                    targetsContianed[i] = false;
+                    targetsContained[i] = false;
                 }
             }
         }
@@ -153,12 +153,12 @@ public class RL_TargetSelectionAgent : Agent
         return Random.Range(0, (targets.Length + 1));
     }
 
-    private float[] GetTargetDistnacesFromContainmentArea()
+    private float[] GetTargetDistancesFromContainmentArea()
     {
         float[] tDist = new float[targets.Length];
         for (int i = 0; i < targets.Length; i++)
         {
-            tDist[i] = UnityEngine.Vector3.Distance(targets[i].transform.localPosition, containmentArea.transform.localPosition);
+            tDist[i] = Vector3.Distance(targets[i].transform.localPosition, containmentArea.transform.localPosition);
         }
         return tDist;
     }
@@ -171,11 +171,11 @@ public class RL_TargetSelectionAgent : Agent
         for (int i = 0; i < targets.Length; i++)
         {
             // get distance from herder
-            tDist[i, 0] = UnityEngine.Vector3.Distance(targets[i].transform.localPosition, trHerder.localPosition);
+            tDist[i, 0] = Vector3.Distance(targets[i].transform.localPosition, trHerder.localPosition);
             // for each target matched with an otherHerder, get the distance
             for (int j = 0; j < otherHerders.Length; j++)
             {
-                tDist[i, j + 1] = UnityEngine.Vector3.Distance(targets[i].transform.localPosition, otherHerders[j].transform.localPosition);
+                tDist[i, j + 1] = Vector3.Distance(targets[i].transform.localPosition, otherHerders[j].transform.localPosition);
             }
         }
 
@@ -188,7 +188,7 @@ public class RL_TargetSelectionAgent : Agent
         float[] tDist = new float[targets.Length];
         for (int i = 0; i < targets.Length; i++)
         {
-            tDist[i] = UnityEngine.Vector3.Distance(targets[i].transform.localPosition, trHerder.localPosition);
+            tDist[i] = Vector3.Distance(targets[i].transform.localPosition, trHerder.localPosition);
         }
         return tDist;
     }

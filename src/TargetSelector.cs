@@ -314,9 +314,8 @@ public class TargetSelector : MonoBehaviour
         Transform target = null;
         int containedCount = 0;
 
-        // Holds a distance despite its name; its start value of 150 is the largest distance
-        // accepted in either branch.
-        float closestAngle = 150;
+        // The start value of 150 is the largest distance accepted in either branch.
+        float closestDistance = 150;
         foreach (TargetInfo visibleTarget in fov.visibleTargets)
         {
             if (!visibleTarget.contained)
@@ -324,23 +323,23 @@ public class TargetSelector : MonoBehaviour
                 float dif = Vector3.Distance(visibleTarget.transform.position, transform.position);
                 if (fov.visibleHerders.Count == 0)
                 {
-                    if (dif < closestAngle)
+                    if (dif < closestDistance)
                     {
                         target = visibleTarget.transform;
-                        closestAngle = dif;
+                        closestDistance = dif;
                     }
                 }
 
                 else
                 {
-                    float otherHerderAngle = Vector3.Distance(visibleTarget.transform.position, fov.visibleHerders[0].transform.position);
+                    float otherHerderDistance = Vector3.Distance(visibleTarget.transform.position, fov.visibleHerders[0].transform.position);
 
-                    if (dif < otherHerderAngle)
+                    if (dif < otherHerderDistance)
                     {
-                        if (dif < closestAngle)
+                        if (dif < closestDistance)
                         {
                             target = visibleTarget.transform;
-                            closestAngle = dif;
+                            closestDistance = dif;
                         }
                     }
                 }
@@ -356,16 +355,16 @@ public class TargetSelector : MonoBehaviour
 
         if (target == null && fov.visibleHerders.Count != 0 && containedCount < fov.visibleTargets.Count - 1)
         {
-            float furthestAngle = 0f;
+            float furthestDistance = 0f;
             foreach (TargetInfo visibleTarget in fov.visibleTargets)
             {
                 if (!visibleTarget.contained)
                 {
                     float HerderDif = Vector3.Distance(visibleTarget.transform.position, fov.visibleHerders[0].transform.position);
-                    if (HerderDif > furthestAngle)
+                    if (HerderDif > furthestDistance)
                     {
                         target = visibleTarget.transform;
-                        furthestAngle = HerderDif;
+                        furthestDistance = HerderDif;
                     }
                 }
             }
@@ -420,7 +419,7 @@ public class TargetSelector : MonoBehaviour
         int containedCount = 0;
 
         // Starts at 0 and keeps the largest distance from the origin seen so far.
-        float closestAngle = 0;
+        float furthestOriginDistance = 0;
         foreach (TargetInfo visibleTarget in fov.visibleTargets)
         {
             if (!visibleTarget.contained)
@@ -429,27 +428,25 @@ public class TargetSelector : MonoBehaviour
                 if (fov.visibleHerders.Count == 0)
                 {
                     Vector3 difPos = visibleTarget.transform.position;
-                    if (difPos.magnitude > closestAngle)
+                    if (difPos.magnitude > furthestOriginDistance)
                     {
                         target = visibleTarget.transform;
-                        closestAngle = difPos.magnitude;
+                        furthestOriginDistance = difPos.magnitude;
                     }
                 }
 
                 else
                 {
-                    // otherHerderAngle holds the distance to this herder and OurHerderAngle the
-                    // distance to the other herder.
-                    float otherHerderAngle = Vector3.Distance(visibleTarget.transform.position, transform.position);
-                    float OurHerderAngle = Vector3.Distance(visibleTarget.transform.position, fov.visibleHerders[0].transform.position);
-                    if (otherHerderAngle < OurHerderAngle)
+                    float ourHerderDistance = Vector3.Distance(visibleTarget.transform.position, transform.position);
+                    float otherHerderDistance = Vector3.Distance(visibleTarget.transform.position, fov.visibleHerders[0].transform.position);
+                    if (ourHerderDistance < otherHerderDistance)
                     {
                         Vector3 difPos = visibleTarget.transform.position;
 
-                        if (difPos.magnitude > closestAngle)
+                        if (difPos.magnitude > furthestOriginDistance)
                         {
                             target = visibleTarget.transform;
-                            closestAngle = difPos.magnitude;
+                            furthestOriginDistance = difPos.magnitude;
                         }
                     }
                 }
@@ -463,16 +460,16 @@ public class TargetSelector : MonoBehaviour
         
         if (target == null && fov.visibleHerders.Count != 0 && containedCount < fov.visibleTargets.Count - 1)
         {
-            float fursestMagnitude = 0f;
+            float furthestMagnitude = 0f;
             foreach (TargetInfo visibleTarget in fov.visibleTargets)
             {
                 if (!visibleTarget.contained)
                 {
                     Vector3 HerderDif = visibleTarget.transform.position - fov.visibleHerders[0].transform.position;
-                    if (HerderDif.magnitude > fursestMagnitude)
+                    if (HerderDif.magnitude > furthestMagnitude)
                     {
                         target = visibleTarget.transform;
-                        fursestMagnitude = HerderDif.magnitude;
+                        furthestMagnitude = HerderDif.magnitude;
                     }
                 }
             }

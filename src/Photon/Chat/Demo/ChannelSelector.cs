@@ -2,7 +2,6 @@
  * A clickable chat channel entry: SetChannel stores the name and shows it in the child Text, and a
  * click asks the scene's ChatGui to display that channel.
  */
-using Photon.Chat.Demo;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -22,7 +21,7 @@ namespace Photon.Chat.Demo
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            FindObjectOfType<Photon.Chat.Demo.ChatGui>().ShowChannel(Channel);
+            FindObjectOfType<ChatGui>().ShowChannel(Channel);
         }
     }
 }

@@ -24,12 +24,6 @@ public class ExperimentTests
 
     static bool Active(string name) => GameObject.Find(name) != null;
 
-    static void WaitFor(System.Func<bool> done, float seconds)
-    {
-        for (float t = 0; t < seconds && !done(); t += 0.1f) Host.Run("wait 0.1");
-        Assert.True(done());
-    }
-
     [Fact]
     public void SessionRunsBothTrialsToContainmentRecordsThemAndEndsWithTheThankYouCode()
     {
@@ -46,8 +40,8 @@ public class ExperimentTests
         Host.Run("wait 2");
         Assert.True(player.active && Active("ControlInstructions"));
         Assert.Equal(6.5f, UnityEngine.Object.FindObjectOfType<Herder_DMPController>().modelSettings.offSet);
-        WaitFor(() => Active("SessionOverPanel"), 300);
-        WaitFor(() => Host.Text("CompletedCodeText") != null, 5);
+        Host.RunUntil(() => Active("SessionOverPanel"), 300);
+        Host.RunUntil(() => Host.Text("CompletedCodeText") != null, 5);
         Assert.Equal("text \"1000\"", Host.Text("CompletedCodeText"));
 
         string[] files = Directory.GetFiles(Path.Combine(Application.dataPath, "OutData", "ExperimentData")).OrderBy(f => f).ToArray();
@@ -77,7 +71,7 @@ public class ExperimentTests
         Host.Run("mouse 1 0.2");
         Assert.Equal(50, player.transform.eulerAngles.y, 1);
 
-        WaitFor(() => Active("ResetPanel"), 300);
+        Host.RunUntil(() => Active("ResetPanel"), 300);
         Assert.Equal(GameObject.Find("SpawnPoint0").transform.position, player.transform.position);
         Assert.False(player.playerCamera.gameObject.activeInHierarchy);
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
@@ -136,7 +130,7 @@ public class ExperimentTests
         Host.Run("click StartSessionButton", "wait 2.1", "key W 1");
         Assert.Equal(-40, local.transform.position.z, 1);
         Assert.Equal(new Vector3(5, 1, -45), remote.transform.position);
-        WaitFor(() => Active("ResetPanel"), 300);
+        Host.RunUntil(() => Active("ResetPanel"), 300);
 
         string file = Directory.GetFiles(Path.Combine(Application.dataPath, "OutData", "ExperimentData")).OrderBy(f => f).First();
         Assert.Contains("FirstPersonHerding_session4096_5001__trialIdentifier01", file);

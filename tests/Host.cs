@@ -52,6 +52,13 @@ static class Host
         foreach (string command in commands) Assert.True(Commands.Run(command));
     }
 
+    /// <summary>Runs the loop a step at a time until done holds, for at most that many seconds.</summary>
+    public static void RunUntil(Func<bool> done, float seconds, float step = 0.1f)
+    {
+        for (float t = 0; t < seconds && !done(); t += step) Run("wait " + step.ToString(CultureInfo.InvariantCulture));
+        Assert.True(done());
+    }
+
     public static string Text(string name) => Commands.Show().FirstOrDefault(l => l.StartsWith(name + ": "))?.Substring(name.Length + 2);
 
     public static bool Logged(string text) => Engine.Log.Any(l => l.Contains(text));

@@ -6,12 +6,6 @@ using Xunit;
 
 public class SimulationTests
 {
-    static void RunUntil(System.Func<bool> done, float seconds)
-    {
-        for (float t = 0; t < seconds && !done(); t += 0.5f) Host.Run("wait 0.5");
-        Assert.True(done());
-    }
-
     [Fact]
     public void SingleSavedTrialOfExperimentBRunsToContainmentAndRecordsEveryStep()
     {
@@ -24,7 +18,7 @@ public class SimulationTests
         Assert.Null(Host.Text("StartButton"));
         Assert.Equal(1, GameObject.Find("Herders").transform.childCount);
         Assert.Equal(3, GameObject.Find("TargetHerd").transform.childCount);
-        RunUntil(() => Host.Text("StartButton") != null, 60);
+        Host.RunUntil(() => Host.Text("StartButton") != null, 60, 0.5f);
 
         Assert.Equal("text \"Trial Number = 3\"", Host.Text("TrialNumberText"));
         Assert.True(GameObject.Find("HerderPath0").GetComponent<LineRenderer>().positionCount > 100);
@@ -47,7 +41,7 @@ public class SimulationTests
     {
         Host.Start("Simulation");
         Host.Run("wait 0.1", "select ExperimentDropdown 1", "select TrialDropdown 3", "slide TimeScaleSlider 20", "click StartButton");
-        RunUntil(() => Host.Text("TrialNumberText") == "text \"Trial Number = 4\"", 60);
+        Host.RunUntil(() => Host.Text("TrialNumberText") == "text \"Trial Number = 4\"", 60, 0.5f);
         Assert.Null(Host.Text("StartButton"));
         Assert.False(Directory.EnumerateFiles(Path.Combine(Application.dataPath, "OutData", "SimulationData")).Any());
     }
